@@ -502,7 +502,7 @@ namespace ZALMEZO.AnalysisCommon
             // pYHis[0] ends as the last output and pYHis[1] as the one before it, the order read
             // back at the start.
             pYHis[0] = fY;
-            pYHis[1] = fYLast;
+            pYHis[1] = fYLastLast;
         }
 
         public static void CSA_FIR_Filter(double[] pInput, double[] pOutput, double[] pCoef, int nFilterLength, int nOutputLength)
@@ -583,11 +583,12 @@ namespace ZALMEZO.AnalysisCommon
                     (a - b * Math.Cos(i * delta));
             }
             int Iidx = (FltLength - 1) / 2;
+            double centre = (FltLength - 1) / 2.0;
             double om = Math.PI / nDownSampleMul;
             double num = pCoef[Iidx];
             for (i = 0; i < FltLength; i++)
             {
-                pCoef[i] = Math.Sin(om * (i - Iidx)) / (Math.PI * (i - Iidx)) * pCoef[i];
+                pCoef[i] = Math.Sin(om * (i - centre)) / (Math.PI * (i - centre)) * pCoef[i];
 
             }
             // For odd lengths the centre tap is 0/0 (NaN), so it is replaced by its limit om/pi
