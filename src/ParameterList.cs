@@ -160,12 +160,9 @@ namespace ZALMEZO.AnalysisCommon
         public void SaveToXML(XmlNode node)
         {
             Utils.AddAttribute(node, CommonConstant.attrParamName, paramListName);
-            // Flags are written only when true; LoadFromXML leaves a field unchanged when its
-            // attribute is absent.
-            if (isRangeParameterList)
-            {
-                Utils.AddAttribute(node, CommonConstant.attrParamRange, isRangeParameterList);
-            }
+            // The range flag is always written, since new lists start in range mode; the global
+            // flag only when true. LoadFromXML leaves a field unchanged when its attribute is absent.
+            Utils.AddAttribute(node, CommonConstant.attrParamRange, isRangeParameterList);
             if (isGlobalParameterList)
             {
                 Utils.AddAttribute(node, CommonConstant.attrParamGlobal, isGlobalParameterList);
