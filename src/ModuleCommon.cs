@@ -54,9 +54,10 @@ namespace ZALMEZO.AnalysisCommon
 
         #region Constructors
         /// <summary>
-        /// Lists and property exist before InitializeDefaultParameterList runs, so overrides can
-        /// add parameters from the constructor. The global table is still null at this point, so
-        /// global parameters added here are not shared.
+        /// Lists and property exist, and InitializeModuleProperty has filled the property, before
+        /// InitializeDefaultParameterList runs, so overrides can add parameters from the
+        /// constructor. The global table is still null at this point, so global parameters added
+        /// here are not shared.
         /// </summary>
         public ModuleCommon()
         {
@@ -66,8 +67,9 @@ namespace ZALMEZO.AnalysisCommon
 
             property = new ModuleProperty();
 
-            // A virtual call from the constructor: overrides run before the derived constructor
+            // Virtual calls from the constructor: overrides run before the derived constructor
             // body, so they must not depend on derived fields set there.
+            InitializeModuleProperty();
             InitializeDefaultParameterList();
 
         }
