@@ -78,10 +78,8 @@ namespace ZALMEZO.AnalysisCommon
         /// <param name="mp">The IModuleParameter to be added.</param>
         public bool AddModuleParameter(IModuleParameter mp)
         {
-            // The key is checked with GetParamList().Name but stored with DisplayName, and a
-            // parameter without a parameter list throws here. The two agree only when a list is
-            // present.
-            if (!parameterMap.ContainsKey(mp.GetParamList().Name))
+            // Checked and stored under DisplayName, the key ModuleCommon looks parameters up by.
+            if (!parameterMap.ContainsKey(mp.DisplayName))
             {
                 parameterMap.Add(mp.DisplayName, mp);
                 return true;

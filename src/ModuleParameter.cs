@@ -111,14 +111,12 @@ namespace ZALMEZO.AnalysisCommon
 
             if (mp == null) return false;
 
-            // Values are compared by reference on boxed objects, so two equal boxed numbers
-            // compare unequal. GetHashCode is reference-based and does not agree with Equals.
-            return this.DisplayName == mp.DisplayName && this.Value == mp.Value;
+            return this.DisplayName == mp.DisplayName && Object.Equals(this.Value, mp.Value);
         }
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (DisplayName ?? string.Empty).GetHashCode();
         }
 
         public IParameterList GetParamList()

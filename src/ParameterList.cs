@@ -74,7 +74,7 @@ namespace ZALMEZO.AnalysisCommon
             {
                 // Reading Values sorts the stored list in place, so indexes from GetParam or
                 // GetValue change after any read of this property.
-                if (paramRange.Count > 0)
+                if (paramRange != null && paramRange.Count > 0)
                 {
                     // Sorting needs all items to be mutually comparable; mixed types added through
                     // AddParams would throw here.
@@ -354,13 +354,14 @@ namespace ZALMEZO.AnalysisCommon
         {
             double min, max, real;
             // Needs at least two stored values; with fewer, the index error is caught and the
-            // value counts as invalid.
+            // value counts as invalid. Values sorts them, so the order they were added in does not
+            // matter.
             if (isRangeParameterList)
             {
                 try
                 {
-                    min = Convert.ToDouble(paramRange[0]);
-                    max = Convert.ToDouble(paramRange[1]);
+                    min = Convert.ToDouble(Values[0]);
+                    max = Convert.ToDouble(Values[1]);
                     real = Convert.ToDouble(value);
                     // Bounds are inclusive: with range 0 and 10, both 0 and 10 pass.
                     return real >= min && real <= max;

@@ -43,6 +43,7 @@ namespace ZALMEZO.AnalysisCommon.Tests
             Assert.True(list.Validate(10.0));
             Assert.False(list.Validate(10.5));
             Assert.False(list.Validate(-1));
+            Assert.True(RangeList(10, 0).Validate(5.0));
 
             ParameterList single = new ParameterList(typeof(double));
             single.AddParam(1.0);
@@ -186,6 +187,7 @@ namespace ZALMEZO.AnalysisCommon.Tests
             Assert.Equal(typeof(ExecutionSequence), loaded.ValueType);
             Assert.Equal(ExecutionSequence.Hind, loaded.DefaultValue);
             Assert.Equal(0, loaded.Count);
+            Assert.Null(loaded.Values);
         }
 
         [Fact]
@@ -236,6 +238,16 @@ namespace ZALMEZO.AnalysisCommon.Tests
             Assert.Equal(0.25, mp.Value);
             Assert.Equal(1, raised);
         }
+
+        [Fact]
+        public void Equals_ComparesNameAndValue()
+        {
+            ModuleParameter gain = new ModuleParameter("Gain", 0.5);
+            Assert.Equal(gain, new ModuleParameter("Gain", 0.5));
+            Assert.Equal(gain.GetHashCode(), new ModuleParameter("Gain", 0.5).GetHashCode());
+            Assert.NotEqual(gain, new ModuleParameter("Gain", 0.25));
+            Assert.NotEqual(gain, new ModuleParameter("Offset", 0.5));
+        }
     }
 
     public class GlobalParamTableTests
@@ -255,10 +267,12 @@ namespace ZALMEZO.AnalysisCommon.Tests
             Assert.True(table.AddModuleParameter(blockSize));
             Assert.True(table.AddModuleParameter(Parameter("Overlap", 0.5)));
             Assert.False(table.AddModuleParameter(Parameter("Block Size", 2048)));
+            Assert.True(table.AddModuleParameter(new ModuleParameter("Lines", 400)));
+            Assert.False(table.AddModuleParameter(new ModuleParameter("Lines", 800)));
 
-            Assert.Equal(2, table.Count);
+            Assert.Equal(3, table.Count);
             Assert.Same(blockSize, table.GetModuleParameter("Block Size"));
-            Assert.Null(table.GetModuleParameter("Lines"));
+            Assert.Null(table.GetModuleParameter("Window"));
             Assert.True(table.IsExist("Overlap"));
             Assert.Contains(blockSize, table.ModuleParameters);
 
