@@ -231,16 +231,15 @@ namespace ZALMEZO.AnalysisCommon
             // the first element.
             fMin = fMax = pInput[0];
             fSum = 0;
-            double[] pTmp = (double[])(pInput.Clone());
             for (int i = 0; i < nNum; i++)
             {
-                fSum = fSum + pTmp[i];
+                fSum = fSum + pInput[i];
 
-                if (pTmp[i] > fMax)
-                    fMax = pTmp[i];
+                if (pInput[i] > fMax)
+                    fMax = pInput[i];
 
-                if (pTmp[i] < fMin)
-                    fMin = pTmp[i];
+                if (pInput[i] < fMin)
+                    fMin = pInput[i];
             }
 
             pMinVal = fMin;
@@ -271,7 +270,7 @@ namespace ZALMEZO.AnalysisCommon
                 {
                     sum = sum + (x[i + m] * h[i]);
                 }
-                r[k] = (sum);
+                r[k] = sum;
                 k++;
                 m = m + nDownSampleMul;
 
@@ -345,24 +344,19 @@ namespace ZALMEZO.AnalysisCommon
         {
             int i;
 
-            double[] pfInputBuf = pfInput;
-            double[] pdOutputBuf = pdOutput;
-            int nNumOfDataPoints = nInputLength;
-            int nNumbBins = nOutputLength;
-            double fMinVal = fMin;
             // Bin index is (x-min)/delta, truncated toward zero: min 0, delta 0.5, x 1.2 gives bin
             // 2. Values just under min also truncate to bin 0.
             double fStep = 1 / fDelta;
             int nIndex;
 
-            for (i = 0; i < nNumOfDataPoints; i++)
+            for (i = 0; i < nInputLength; i++)
             {
-                nIndex = (int)((pfInputBuf[i] - fMinVal) * fStep);
-                if (nIndex >= 0 && nIndex < nNumbBins)
+                nIndex = (int)((pfInput[i] - fMin) * fStep);
+                if (nIndex >= 0 && nIndex < nOutputLength)
                 {
                     // Counts are added to pdOutput, so the caller clears it before a fresh
                     // histogram.
-                    pdOutputBuf[nIndex]++;
+                    pdOutput[nIndex]++;
                 }
             }
         }
@@ -370,12 +364,10 @@ namespace ZALMEZO.AnalysisCommon
         public static int CSA_SeekXIndexFromY(double[] pData, int nLen, double Y)
         {
             int i;
-            double[] pDataBuf = pData;
-            int nLength = nLen;
 
-            for (i = 0; i < nLength; i++)
+            for (i = 0; i < nLen; i++)
             {
-                if (pDataBuf[i] <= Y)
+                if (pData[i] <= Y)
                 {
 
                     break;
@@ -391,16 +383,11 @@ namespace ZALMEZO.AnalysisCommon
             double fY, fYLast, fPositive, fNegative, fAbs, fYLastLast;
             int i;
             double fCoef0, fCoef1, fCoef2, fCoef3, fAbsRes;
-            double[] pSRSCoefBuf = pSRSCoef;
 
-
-            double temp;
-
-            temp = 0;
-            fPositive = temp; fNegative = temp; fAbs = temp;
+            fPositive = 0; fNegative = 0; fAbs = 0;
 
             // The first sample has no history, so only the input term is used.
-            fY = (double)(pSRSCoefBuf[3] * (pData[0]));
+            fY = pSRSCoef[3] * pData[0];
             if (fY > 0)
             {
                 fPositive = fY;
@@ -412,10 +399,10 @@ namespace ZALMEZO.AnalysisCommon
             fAbs = Math.Abs(fY);
             fYLastLast = 0;
             fYLast = fY;
-            fCoef0 = pSRSCoefBuf[0];
-            fCoef1 = pSRSCoefBuf[1];
-            fCoef2 = pSRSCoefBuf[2];
-            fCoef3 = pSRSCoefBuf[3];
+            fCoef0 = pSRSCoef[0];
+            fCoef1 = pSRSCoef[1];
+            fCoef2 = pSRSCoef[2];
+            fCoef3 = pSRSCoef[3];
 
             // Two-pole recursion: coefficient 3 weights the current input, 2 the previous input, 1
             // and 0 the last two outputs.
@@ -459,7 +446,6 @@ namespace ZALMEZO.AnalysisCommon
             double fY, fPositive, fNegative, fAbs;
             int i;
             double fCoef0, fCoef1, fCoef2, fCoef3;
-            double[] pSRSCoefBuf = pSRSCoef;
 
             fPositive = pOutput[0];
             fNegative = -pOutput[1];
@@ -469,10 +455,10 @@ namespace ZALMEZO.AnalysisCommon
             double fYLastLast = pYHis[1];
             fY = fYLast;
 
-            fCoef0 = pSRSCoefBuf[0];
-            fCoef1 = pSRSCoefBuf[1];
-            fCoef2 = pSRSCoefBuf[2];
-            fCoef3 = pSRSCoefBuf[3];
+            fCoef0 = pSRSCoef[0];
+            fCoef1 = pSRSCoef[1];
+            fCoef2 = pSRSCoef[2];
+            fCoef3 = pSRSCoef[3];
 
             for (i = 1; i < nLen; i++)
             {
@@ -509,18 +495,15 @@ namespace ZALMEZO.AnalysisCommon
         {
             int i, k;
             double z0;
-            double[] pInputBuf = pInput;
-            double[] pOutputBuf = pOutput;
-            double[] pCoefBuf = pCoef;
             for (k = 0; k < nOutputLength; k++)
             {
                 z0 = 0;
                 for (i = 0; i < nFilterLength; i++)
                 {
                     // pInput needs nOutputLength+nFilterLength-1 samples.
-                    z0 = z0 + (pInputBuf[i + k] * pCoefBuf[i]);
+                    z0 = z0 + pInput[i + k] * pCoef[i];
                 }
-                pOutputBuf[k] = (z0);
+                pOutput[k] = z0;
             }
         }
 
@@ -532,17 +515,14 @@ namespace ZALMEZO.AnalysisCommon
         {
             int i, k;
             double z0;
-            double[] pInputBuf = pInput;
-            double[] pOutputBuf = pInput;
-            double[] pCoefBuf = pCoef;
             for (k = 0; k < nOutputLength; k++)
             {
                 z0 = 0;
                 for (i = 0; i < nFilterLength; i++)
                 {
-                    z0 = z0 + (pInputBuf[i + k] * pCoefBuf[i]);
+                    z0 = z0 + pInput[i + k] * pCoef[i];
                 }
-                pOutputBuf[k] = (z0);
+                pInput[k] = z0;
             }
         }
 
@@ -553,12 +533,11 @@ namespace ZALMEZO.AnalysisCommon
         public static void CSA_Decimation(double[] pOutput, int length)
         {
             int i = 0;
-            double[] pOutputBuf = pOutput;
             int lengthmid = length / 2;
             int lengthmul = 2;
             for (i = 0; i < lengthmid; i++)
             {
-                pOutputBuf[i] = pOutputBuf[lengthmul * i];
+                pOutput[i] = pOutput[lengthmul * i];
             }
         }
 
@@ -595,7 +574,7 @@ namespace ZALMEZO.AnalysisCommon
             // times the window peak. For even lengths no tap hits the centre.
             if ((FltLength & 1) == 1)
             {
-                pCoef[Iidx] = (double)(om / Math.PI * num);
+                pCoef[Iidx] = om / Math.PI * num;
             }
             return true;
         }
