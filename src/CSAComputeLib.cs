@@ -80,14 +80,14 @@ namespace ZALMEZO.AnalysisCommon
         }
 
         /// <summary>
-        /// Writes complextNumCount real values, |z|² times gain, from twice that many input
+        /// Writes complexNumCount real values, |z|² times gain, from twice that many input
         /// doubles.
         /// </summary>
-        public static void FFT_PSDv2(double[] resultBuffer, double[] inputComplexBuffer, int complextNumCount, double gain)
+        public static void FFT_PSDv2(double[] resultBuffer, double[] inputComplexBuffer, int complexNumCount, double gain)
         {
             int outIndex = 0;
             int index = 0;
-            for (outIndex = 0; outIndex < complextNumCount; outIndex++)
+            for (outIndex = 0; outIndex < complexNumCount; outIndex++)
             {
                 resultBuffer[outIndex] = (inputComplexBuffer[index] * inputComplexBuffer[index] + inputComplexBuffer[index + 1] * inputComplexBuffer[index + 1]) * gain;
                 index += 2;
@@ -99,16 +99,16 @@ namespace ZALMEZO.AnalysisCommon
         /// part re1*im2-im1*re2.
         /// </summary>
         public static void CSA_PSD(double[] resultComplexBuffer, double[] inputComplexBuffer1,
-            double[] inputComplextBuffer2, int complextNumCount, double gain)
+            double[] inputComplexBuffer2, int complexNumCount, double gain)
         {
             int outIndex = 0;
             int index = 0;
-            for (outIndex = 0; outIndex < complextNumCount; outIndex++)
+            for (outIndex = 0; outIndex < complexNumCount; outIndex++)
             {
                 resultComplexBuffer[index] =
-                    (inputComplexBuffer1[index] * inputComplextBuffer2[index] + inputComplexBuffer1[index + 1] * inputComplextBuffer2[index + 1]) * gain;
+                    (inputComplexBuffer1[index] * inputComplexBuffer2[index] + inputComplexBuffer1[index + 1] * inputComplexBuffer2[index + 1]) * gain;
                 resultComplexBuffer[index + 1] =
-                    (inputComplexBuffer1[index] * inputComplextBuffer2[index + 1] - inputComplexBuffer1[index + 1] * inputComplextBuffer2[index]) * gain;
+                    (inputComplexBuffer1[index] * inputComplexBuffer2[index + 1] - inputComplexBuffer1[index + 1] * inputComplexBuffer2[index]) * gain;
                 index += 2;
             }
 
@@ -259,11 +259,11 @@ namespace ZALMEZO.AnalysisCommon
         {
             int j, k, m;
             double sum;
-            int nResultStartIndex;
-            nResultStartIndex = nr / nDownSampleMul;
+            int nResultCount;
+            nResultCount = nr / nDownSampleMul;
             k = 0;
             m = 0;
-            for (j = 0; j < nResultStartIndex; j++)
+            for (j = 0; j < nResultCount; j++)
             {
                 sum = 0;
                 for (int i = 0; i < nh; i++)
@@ -561,10 +561,10 @@ namespace ZALMEZO.AnalysisCommon
                 pCoef[i] =
                     (a - b * Math.Cos(i * delta));
             }
-            int Iidx = (FltLength - 1) / 2;
+            int centreIndex = (FltLength - 1) / 2;
             double centre = (FltLength - 1) / 2.0;
             double om = Math.PI / nDownSampleMul;
-            double num = pCoef[Iidx];
+            double windowPeak = pCoef[centreIndex];
             for (i = 0; i < FltLength; i++)
             {
                 pCoef[i] = Math.Sin(om * (i - centre)) / (Math.PI * (i - centre)) * pCoef[i];
@@ -574,7 +574,7 @@ namespace ZALMEZO.AnalysisCommon
             // times the window peak. For even lengths no tap hits the centre.
             if ((FltLength & 1) == 1)
             {
-                pCoef[Iidx] = om / Math.PI * num;
+                pCoef[centreIndex] = om / Math.PI * windowPeak;
             }
             return true;
         }

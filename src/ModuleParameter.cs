@@ -93,12 +93,12 @@ namespace ZALMEZO.AnalysisCommon
         /// <summary>
         /// pl must not be null, because its default becomes the initial value.
         /// </summary>
-        public ModuleParameter(IParameterList pl, bool isGolbalParameter)
+        public ModuleParameter(IParameterList pl, bool isGlobalParameter)
         {
             this.parameterList = pl;
             displayName = null;
             this.value = pl.DefaultValue;
-            isGlobal = isGolbalParameter;
+            isGlobal = isGlobalParameter;
         }
         #endregion
 
