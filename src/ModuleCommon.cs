@@ -484,7 +484,7 @@ namespace ZALMEZO.AnalysisCommon
             // globalParameterTable must be set before this is called. A missing "Block Size" entry
             // returns 0. A value that is not boxed as Int32 fails the cast.
             IModuleParameter gp = globalParameterTable.GetModuleParameter("Block Size");
-            if (!(gp is IModuleParameter))
+            if (gp == null)
                 return 0;
             return (int)gp.Value;
         }

@@ -29,7 +29,7 @@ namespace ZALMEZO.AnalysisCommon
 
         public object Value
         {
-            get { return (object)value; }
+            get { return value; }
             // A null assignment is silently ignored. Values whose ToString text matches the
             // current one count as unchanged and raise no event, so 1 and "1" are treated as
             // equal.
@@ -107,7 +107,7 @@ namespace ZALMEZO.AnalysisCommon
             if (obj == null) return false;
             if (Object.ReferenceEquals(this, obj)) return true;
 
-            ModuleParameter mp = (ModuleParameter)(obj as ModuleParameter);
+            ModuleParameter mp = obj as ModuleParameter;
 
             if (mp == null) return false;
 
