@@ -13,7 +13,7 @@ namespace ZALMEZO.AnalysisCommon
     {
         /// <summary>
         /// The analysis node name, which is the same as the analysis 
-        /// node name S=in the analysis plan document.
+        /// node name in the analysis plan document.
         /// This is used to map the nodes in the analysis plan with
         /// the datasource in the analysis graph.
         /// </summary>
@@ -26,7 +26,7 @@ namespace ZALMEZO.AnalysisCommon
         public string DataSrcInternalName;
 
         /// <summary>
-        /// The related signal's name bound with this datasoruce.
+        /// The related signal's name bound with this datasource.
         /// </summary>
         public string RelatedSignalName;
         
