@@ -360,8 +360,9 @@ namespace ZALMEZO.AnalysisCommon
             {
                 try
                 {
-                    min = Convert.ToDouble(Values[0]);
-                    max = Convert.ToDouble(Values[1]);
+                    ArrayList sortedValues = Values;
+                    min = Convert.ToDouble(sortedValues[0]);
+                    max = Convert.ToDouble(sortedValues[1]);
                     real = Convert.ToDouble(value);
                     // Bounds are inclusive: with range 0 and 10, both 0 and 10 pass.
                     return real >= min && real <= max;
